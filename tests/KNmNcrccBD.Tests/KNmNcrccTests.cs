@@ -50,6 +50,9 @@ namespace KNmNcrccBD.Tests
             Assert.Equal(new object[] { "ana" }, (object[])datos);
             Assert.Equal(1, servidor.ProgramLogin(new object[] { "", "clave" }, out datos, out error));
             Assert.Equal("Usuario no valido", error);
+            host.Abort();
+            Assert.Equal(1, servidor.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]

@@ -243,9 +243,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { p_data_out = 0; p_txtError = cex.Message; return 0; }
+            { p_data_out = 0; p_txtError = cex.Message; return 1; }
             catch (TimeoutException tex)
-            { p_data_out = 0; p_txtError = tex.Message; return 0; }
+            { p_data_out = 0; p_txtError = tex.Message; return 1; }
             catch (Exception ex)
             {
                 throw new COMException(ex.Message);
