@@ -7,7 +7,7 @@ namespace KNmNcrccBD
     [Guid("AD2A29A9-2C9A-4C98-A1DA-94109FDCA7C5"), ComVisible(true)]
     public interface IAppServerFacade
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string direccion, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -27,8 +27,8 @@ namespace KNmNcrccBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_direccion;
+        private string g_servicio;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -284,16 +284,16 @@ namespace KNmNcrccBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string direccion, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmNcrccWCF>(valueA, valueB).Channel;
+            g_direccion = direccion;
+            g_servicio = servicio;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmNcrccWCF>(direccion, servicio).Channel;
         }
 
         public DateTime BuscarFechaServidor()

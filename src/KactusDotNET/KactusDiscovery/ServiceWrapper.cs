@@ -2,14 +2,14 @@ using System.ServiceModel;
 
 namespace KactusDiscovery
 {
-    // Canal de T hacia el servicio valueB del servidor de aplicaciones valueA (net.tcp://host:puerto).
+    // Canal de T hacia el servicio de nombre servicio del servidor de aplicaciones en direccion (net.tcp://host:puerto).
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string direccion, string servicio)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(direccion + "/" + servicio));
             Channel = factory.CreateChannel();
         }
     }
