@@ -30,7 +30,7 @@ namespace KNmNcrccBD
         private string g_direccion;
         private string g_servicio;
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
         public KNmNcrcc()
@@ -118,7 +118,7 @@ namespace KNmNcrccBD
             }
             catch (TimeoutException tex)
             {
-                throw new COMException(tex.GetType().FullName + Message);
+                throw new COMException(tex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -144,7 +144,7 @@ namespace KNmNcrccBD
             }
             catch (TimeoutException tex)
             {
-                throw new COMException(tex.GetType().FullName + Message);
+                throw new COMException(tex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -169,7 +169,7 @@ namespace KNmNcrccBD
             }
             catch (TimeoutException tex)
             {
-                throw new COMException(tex.GetType().FullName + Message);
+                throw new COMException(tex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -194,7 +194,7 @@ namespace KNmNcrccBD
             }
             catch (TimeoutException tex)
             {
-                throw new COMException(tex.GetType().FullName + Message);
+                throw new COMException(tex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -219,7 +219,7 @@ namespace KNmNcrccBD
             }
             catch (TimeoutException tex)
             {
-                throw new COMException(tex.GetType().FullName + Message);
+                throw new COMException(tex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -273,9 +273,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + Message); }
+            { throw new COMException(cex.GetType().FullName + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + Message); }
+            { throw new COMException(tex.GetType().FullName + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
@@ -307,9 +307,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + "  " + Message); }
+            { throw new COMException(cex.GetType().FullName + "  " + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + "  " + Message); }
+            { throw new COMException(tex.GetType().FullName + "  " + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
@@ -327,9 +327,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + "  " + Message); }
+            { throw new COMException(cex.GetType().FullName + "  " + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + "  " + Message); }
+            { throw new COMException(tex.GetType().FullName + "  " + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
@@ -350,9 +350,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + "  " + Message); }
+            { throw new COMException(cex.GetType().FullName + "  " + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + "  " + Message); }
+            { throw new COMException(tex.GetType().FullName + "  " + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
@@ -372,9 +372,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + "  " + Message); }
+            { throw new COMException(cex.GetType().FullName + "  " + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + "  " + Message); }
+            { throw new COMException(tex.GetType().FullName + "  " + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
@@ -393,9 +393,9 @@ namespace KNmNcrccBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException cex)
-            { throw new COMException(cex.GetType().FullName + "  " + Message); }
+            { throw new COMException(cex.GetType().FullName + "  " + MensajeInactividad); }
             catch (TimeoutException tex)
-            { throw new COMException(tex.GetType().FullName + "  " + Message); }
+            { throw new COMException(tex.GetType().FullName + "  " + MensajeInactividad); }
             catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
