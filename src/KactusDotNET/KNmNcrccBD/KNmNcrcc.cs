@@ -48,9 +48,9 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             { InicializaServer(); object objetoRetornar = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return objetoRetornar == null ? DBNull.Value : objetoRetornar; }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             { InicializaServer(); object objetoRetornar = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return objetoRetornar == null ? DBNull.Value : objetoRetornar; }
             catch (Exception ex)
             {
@@ -83,9 +83,9 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             { InicializaServer(); object objetoRetornar = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData); Params = ""; return objetoRetornar; }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             { InicializaServer(); object objetoRetornar = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData); Params = ""; return objetoRetornar; }
             catch (Exception ex)
             {
@@ -111,7 +111,7 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, objeData);
@@ -137,7 +137,7 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -162,7 +162,7 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -187,7 +187,7 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -364,8 +364,7 @@ namespace KNmNcrccBD
             try
             {
                 object[] oParams = (Object[])pDataIN;
-                int valorRetornar = com.GenerarRMT(oParams);
-                return valorRetornar;
+                return com.GenerarRMT(oParams);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -416,7 +415,7 @@ namespace KNmNcrccBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException cex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 object[] oParams = (Object[])pDataIN;
@@ -425,7 +424,7 @@ namespace KNmNcrccBD
                 pDataOUT = dataOUT;
                 return valorRetornar;
             }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] oParams = (Object[])pDataIN;
